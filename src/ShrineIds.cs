@@ -1,14 +1,28 @@
 namespace MuckShrineOfTheMountain
 {
-    // The shrine network id only has to agree on both sides. 7919 keeps these clear of the
-    // id numbers the game and SpawnEverthing use for bosses and fish.
+    /// <summary>
+    /// Our own ids: the range from <see cref="Base"/> spanning
+    /// <see cref="Span"/> values.
+    /// </summary>
     internal static class ShrineIds
     {
+        /// <summary>
+        /// Base + Span stays below int.MaxValue, so the range check cannot overflow.
+        /// </summary>
+        public const int Base = 1_400_000_000;
+        public const int Span = 1_000_000;
+
+        /// <summary>
+        /// Stays inside the range only while attempt is between 0 and Span - 1.
+        /// </summary>
         public static int For(int attempt)
         {
-            // 7919 is prime, so the ids are spread out. The OR keeps attempt values small enough
-            // to stay below 0x7100000.
-            return 0x7100000 | (attempt * 7919);
+            return Base + attempt;
+        }
+
+        public static bool IsOurs(int id)
+        {
+            return id >= Base && id < Base + Span;
         }
     }
 }
