@@ -149,22 +149,21 @@ namespace UnityEngine
 
     public class Material : Object
     {
-        public Material(Shader shader) { this.shader = shader; }
+        // Nothing is drawn here, so the shader is not kept.
+        public Material(Shader shader) { }
 
-        public Shader shader { get; }
         public Color color { get; set; }
     }
 
     public struct Color
     {
-        public float r, g, b, a;
+        public float r, g, b;
 
         public Color(float r, float g, float b)
         {
             this.r = r;
             this.g = g;
             this.b = b;
-            a = 1f;
         }
     }
 
