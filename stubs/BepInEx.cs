@@ -80,14 +80,13 @@ namespace BepInEx.Configuration
         public ConfigEntry<T> Bind<T>(string section, string key, T defaultValue, ConfigDescription configDescription)
         {
             string text = Find(section, key);
+            T value = defaultValue;
             if (text == null)
-            {
                 Add(section, key, Convert.ToString(defaultValue, CultureInfo.InvariantCulture),
                     configDescription.Description);
-                return new ConfigEntry<T>(defaultValue, configDescription.AcceptableValues);
-            }
-            return new ConfigEntry<T>((T)Convert.ChangeType(text, typeof(T), CultureInfo.InvariantCulture),
-                configDescription.AcceptableValues);
+            else
+                value = (T)Convert.ChangeType(text, typeof(T), CultureInfo.InvariantCulture);
+            return new ConfigEntry<T>(value, configDescription.AcceptableValues);
         }
 
         string Find(string section, string key)

@@ -143,12 +143,16 @@ public class ItemManager : MonoBehaviour
         float[] weights = { whiteWeight, blueWeight, orangeWeight };
         double total = 0;
         for (int i = 0; i < 3; i++)
-            if (tiers[i].Length > 0 && weights[i] > 0f) total += weights[i];
+        {
+            // An empty tier, or one with no weight, cannot be picked.
+            if (tiers[i].Length == 0 || !(weights[i] > 0f)) weights[i] = 0f;
+            total += weights[i];
+        }
         double roll = random.NextDouble() * total;
         Powerup[] picked = null;
         for (int i = 0; i < 3; i++)
         {
-            if (tiers[i].Length == 0 || !(weights[i] > 0f)) continue;
+            if (weights[i] == 0f) continue;
             picked = tiers[i];
             if ((roll -= weights[i]) < 0) break;
         }
