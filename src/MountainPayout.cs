@@ -66,7 +66,7 @@ namespace MuckShrineOfTheMountain
             int skipped;
             // GetNextId may hand out ids that are already present in ItemManager.list. Taken ids
             // are skipped, for up to 1000 tries.
-            if (!ObjectIds.TryMint(items.GetNextId, i => list != null && list.ContainsKey(i), 1000,
+            if (!ObjectIds.TryMint(items.GetNextId, i => list != null && list.ContainsKey(i), ObjectIds.MaxTries,
                 out id, out skipped))
             {
                 MountainPlugin.Log.LogError("Shrine of the Mountain bonus skipped: item ids are already in ItemManager.list.");

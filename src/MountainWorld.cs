@@ -77,8 +77,8 @@ namespace MuckShrineOfTheMountain
 
                 float ground = hit.point.y;
                 bool grass = WorldUtility.WorldHeightToBiome(ground) == TextureData.TerrainType.Grass;
-                bool low = WorldUtility.WorldHeightToBiome(ground - 0.5f) == TextureData.TerrainType.Grass;
-                bool high = WorldUtility.WorldHeightToBiome(ground + 0.5f) == TextureData.TerrainType.Grass;
+                bool low = WorldUtility.WorldHeightToBiome(ground - Placement.BiomeMargin) == TextureData.TerrainType.Grass;
+                bool high = WorldUtility.WorldHeightToBiome(ground + Placement.BiomeMargin) == TextureData.TerrainType.Grass;
                 // The three samples, at ground level and 0.5 above and below, keep a shrine off
                 // the edge of a biome band.
                 if (!Placement.InsideGrass(grass, low, high)) continue;
