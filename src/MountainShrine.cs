@@ -23,10 +23,10 @@ namespace MuckShrineOfTheMountain
             go.layer = 15;
 
             // A trigger box for the player's interaction to find.
-            BoxCollider tall = go.AddComponent<BoxCollider>();
-            tall.isTrigger = true;
-            tall.size = new Vector3(2.4f, 3.2f, 2.4f);
-            tall.center = new Vector3(0f, 1.5f, 0f);
+            BoxCollider trigger = go.AddComponent<BoxCollider>();
+            trigger.isTrigger = true;
+            trigger.size = new Vector3(2.4f, 3.2f, 2.4f);
+            trigger.center = new Vector3(0f, 1.5f, 0f);
 
             // A separate solid child, so the trigger stays a trigger and the shrine still blocks.
             GameObject body = new GameObject("ShrineOfTheMountain_solid") { layer = 10 };
@@ -36,14 +36,14 @@ namespace MuckShrineOfTheMountain
             solid.size = new Vector3(1.6f, 2.3f, 1.6f);
             solid.center = new Vector3(0f, 1.15f, 0f);
 
-            MountainShrine h = go.AddComponent<MountainShrine>();
-            h.SetId(shrineId);
+            MountainShrine shrine = go.AddComponent<MountainShrine>();
+            shrine.SetId(shrineId);
             // Two separate counters. The shown count follows broadcasts and the host count follows
             // charges, so they can disagree for a while.
-            h.shown = new ShrineUses(uses);
-            h.host = new ShrineUses(uses);
+            shrine.shown = new ShrineUses(uses);
+            shrine.host = new ShrineUses(uses);
 
-            h.materials = ShrineMesh.Attach(go.transform);
+            shrine.materials = ShrineMesh.Attach(go.transform);
 
             // Registration is what lets the shared-object id route Interact back to this shrine.
             ResourceManager.Instance.AddObject(shrineId, go);

@@ -137,10 +137,10 @@ internal sealed class ObjModel
 
             if (line.StartsWith("v "))
             {
-                var parts3 = line.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
-                vertices.Add(float.Parse(parts3[1], CultureInfo.InvariantCulture));
-                vertices.Add(float.Parse(parts3[2], CultureInfo.InvariantCulture));
-                vertices.Add(float.Parse(parts3[3], CultureInfo.InvariantCulture));
+                var fields = line.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
+                vertices.Add(float.Parse(fields[1], CultureInfo.InvariantCulture));
+                vertices.Add(float.Parse(fields[2], CultureInfo.InvariantCulture));
+                vertices.Add(float.Parse(fields[3], CultureInfo.InvariantCulture));
                 continue;
             }
 
@@ -150,15 +150,15 @@ internal sealed class ObjModel
                 // Vertex count so far, so a negative index refers only to vertices read before
                 // this face.
                 var count = vertices.Count / 3;
-                var triangle = new List<int>(corners.Length - 1);
+                var polygon = new List<int>(corners.Length - 1);
                 for (var c = 1; c < corners.Length; c++)
                 {
-                    triangle.Add(VertexIndex(corners[c], count));
+                    polygon.Add(VertexIndex(corners[c], count));
                 }
 
                 // A face is a closed polygon. Start a new part when the
                 // material changes so the renderer gets its colour too.
-                if (triangle.Count < 3)
+                if (polygon.Count < 3)
                 {
                     // Faces with fewer than three corners are dropped and create no part.
                     continue;
@@ -172,9 +172,9 @@ internal sealed class ObjModel
 
                 // Fan from the first corner: a quad 0,1,2,3 becomes (0,1,2) and (0,2,3), and n
                 // corners give n - 2 triangles.
-                for (var t = 1; t < triangle.Count - 1; t++)
+                for (var t = 1; t < polygon.Count - 1; t++)
                 {
-                    current.Add(vertices, triangle[0], triangle[t], triangle[t + 1]);
+                    current.Add(vertices, polygon[0], polygon[t], polygon[t + 1]);
                 }
             }
         }

@@ -39,7 +39,7 @@ internal static class ShrineMesh
         var shader = ShaderNow();
         // A new material per child on every call, so tinting one shrine does not change the
         // others.
-        var out_ = new Material[meshes.Length];
+        var partMaterials = new Material[meshes.Length];
         for (var i = 0; i < meshes.Length; i++)
         {
             var go = new GameObject("ShrineOfTheMountain_" + materials[i]) { layer = 10 };
@@ -51,12 +51,12 @@ internal static class ShrineMesh
             {
                 var material = new Material(shader);
                 material.color = ShrinePalette.ColorOf(materials[i]);
-                out_[i] = material;
+                partMaterials[i] = material;
                 renderer.sharedMaterial = material;
             }
         }
 
-        return out_;
+        return partMaterials;
     }
 
     public static string ReadResource()
