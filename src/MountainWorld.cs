@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 
 namespace MuckShrineOfTheMountain
@@ -9,7 +8,7 @@ namespace MuckShrineOfTheMountain
         // placement is gated on the decision, not on Start firing.
         static ResourceManager placedFor;
         static int placedSeed;
-        static readonly List<ValueTuple<double, double>> placed = new List<ValueTuple<double, double>>();
+        static readonly List<(double x, double z)> placed = new List<(double x, double z)>();
         static bool warnedMissingManager;
 
         public static void PlaceOnce(StructureSpawner spawner)
@@ -65,13 +64,13 @@ namespace MuckShrineOfTheMountain
             {
                 // Candidates depend only on seed and attempt, so every client places the same
                 // shrines.
-                ValueTuple<double, double> xz = Placement.Candidate(seed, attempt, half);
-                if (!Placement.FarEnough(placed, xz.Item1, xz.Item2, spacing)) continue;
+                (double x, double z) xz = Placement.Candidate(seed, attempt, half);
+                if (!Placement.FarEnough(placed, xz.x, xz.z, spacing)) continue;
 
                 // The ray starts at height 200 and runs 500 down, so ground between 200 and -300
                 // can be found.
                 if (!UnityEngine.Physics.Raycast(
-                    new UnityEngine.Vector3((float)xz.Item1, 200f, (float)xz.Item2),
+                    new UnityEngine.Vector3((float)xz.x, 200f, (float)xz.z),
                     UnityEngine.Vector3.down, out UnityEngine.RaycastHit hit, 500f,
                     spawner.whatIsTerrain)) continue;
 

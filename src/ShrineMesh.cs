@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using UnityEngine;
@@ -112,8 +113,8 @@ internal static class ShrineMesh
                 name = "ShrineOfTheMountain_" + part.Material,
                 hideFlags = HideFlags.HideAndDontSave
             };
-            var vertices = new System.Collections.Generic.List<Vector3>(part.Positions.Count / 3);
-            var indices = new System.Collections.Generic.List<int>(part.Triangles * 3);
+            var vertices = new List<Vector3>(part.Positions.Count / 3);
+            var indices = new List<int>(part.Triangles * 3);
             // Each stored corner becomes its own vertex, so triangles share no vertices and
             // RecalculateNormals gives flat faces.
             for (var i = 0; i < part.Positions.Count; i += 3)
